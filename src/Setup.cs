@@ -55,10 +55,10 @@ namespace Driver_Installer
             DestinationFile = ProgramFolder + @"\ALCAD\IP-001 Flash Programmer";
 
             //set file path variable that going to be installed
-            FilePath = FileSystem.CurDir() + @"\IP-001 Flash Programmer.msi ";
+            FilePath = FileSystem.CurDir() + @"\IP-001 Flash Programmer.msi";
 
             //change path to new one
-            NewFilePath = DestinationFile + @"\IP-001 Flash Programmer.msi ";
+            NewFilePath = DestinationFile + @"\IP-001 Flash Programmer.msi";
 
             //copy msi files to the install path folder that are points to
             My.MyProject.Computer.FileSystem.CopyFile(FilePath, NewFilePath, overwrite: true);
@@ -81,7 +81,7 @@ namespace Driver_Installer
             // Installation process parameters for MSI
             _InstallMSI = new ProcessStartInfo();
             _InstallMSI.FileName = "msiexec.exe";
-            _InstallMSI.Arguments = "/i \"" + DestinationFile + @"\IP-001 Flash Programmer.msi " + "\"";
+            _InstallMSI.Arguments = "/i \"" + DestinationFile + @"\IP-001 Flash Programmer.msi" + "\"";
 
             // Pervious installed driver remove
             _UninstallFTD = new ProcessStartInfo();
@@ -148,7 +148,7 @@ namespace Driver_Installer
             {
                 // Only failures from the install and driver steps reach here; an exception from
                 // the copy or registry steps above ends the program unhandled.
-                Interaction.MsgBox(exc);
+                Interaction.MsgBox(exc.Message);
             }
         }
     }
