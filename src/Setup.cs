@@ -96,8 +96,12 @@ namespace Driver_Installer
             _InstallFTD.Arguments = "/LM";
 
             // Backup existig registery file
-            Process _ExportP = Process.Start(_ExportReg);
-            _ExportP.WaitForExit();
+            // A backup from an earlier run is kept: it holds the setting from before the first run.
+            if (!My.MyProject.Computer.FileSystem.FileExists(DestinationFile + @"\RegBackup.reg"))
+            {
+                Process _ExportP = Process.Start(_ExportReg);
+                _ExportP.WaitForExit();
+            }
             // Update windows device manager to stop automatic driver update
             Process _ImportP = Process.Start(_ImportReg);
             // Waiting here ensures online driver search is off before the package or driver
@@ -112,9 +116,9 @@ namespace Driver_Installer
                 _InstallProcess = Process.Start (_InstallMSI);
                 _InstallProcess.WaitForExit();
 
-                // Only exit code 0 continues; any other msiexec result skips both driver steps and
-                // just prints an error.
-                if (_InstallProcess.ExitCode == 0)
+                // Only success continues: exit code 0, or 3010 when a restart is required; any other
+                // msiexec result skips both driver steps and just prints an error.
+                if (_InstallProcess.ExitCode == 0 || _InstallProcess.ExitCode == 3010)
                 {
 
                     Console.WriteLine("IP-001 Flash Programmer Installed...");

@@ -17,6 +17,7 @@ namespace Driver_Installer.Tests
             {
                 WorkingDirectory = workDir,
                 RedirectStandardOutput = true,
+                RedirectStandardInput = true, // a console that nobody answers
             };
             start.Environment["MONO_IOMAP"] = "all";
             start.Environment["PATH"] = Path.Combine(Repo, "stubs") + ":" + start.Environment["PATH"];

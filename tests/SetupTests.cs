@@ -45,6 +45,10 @@ namespace Driver_Installer.Tests
             Assert.Contains(Installed, output);
             Assert.DoesNotContain(Uninstalled, output);
             Assert.EndsWith("New FTDI Driver Installed.", output.TrimEnd());
+
+            // A second run keeps the backup of the setting from before the first run.
+            Assert.Equal(0, Installer.Run(Work, ProgramFiles, Registry, Box).ExitCode);
+            Assert.Contains("\"DontSearchWindowsUpdate\"=dword:00000000", File.ReadAllText(Path.Combine(installFolder, "RegBackup.reg")));
         }
 
         [Fact]
