@@ -108,7 +108,7 @@ namespace Driver_Installer
             // installer can trigger a device install.
             _ImportP.WaitForExit();
 
-            var Res = Interaction.MsgBox("If you have your IP-001 Module connected, Please disconnect it", MsgBoxStyle.Information, "IP-001 Programmer Installation");
+            Interaction.MsgBox("If you have your IP-001 Module connected, Please disconnect it", MsgBoxStyle.Information, "IP-001 Programmer Installation");
             try
             {
                 // Run installation process
